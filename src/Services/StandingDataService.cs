@@ -1,0 +1,13 @@
+using QuabeVan.Adapters;
+using QuabeVan.Domain;
+
+namespace QuabeVan.Services
+{
+    public class StandingDataService
+    {
+       
+
+       
+
+    }
+}
