@@ -40,6 +40,8 @@ namespace QuabeVan.Data
                 // instead of the config file entry.
                 EntityConnection conn = GetConnection();
                 System.Data.Entity.Core.Objects.ObjectContext octxt = new System.Data.Entity.Core.Objects.ObjectContext(conn);
+                // An ObjectContext built on a connection leaves lazy loading off whatever the model says.
+                octxt.ContextOptions.LazyLoadingEnabled = true;
                 tpcoreEntities ctx = new tpcoreEntities(octxt, false);
                 return ctx;
             }

@@ -17,7 +17,7 @@ namespace QuabeVan.Services
     {
         public void GetNewMail()
         {
-            using (var client = new ImapClient("imap-mail.outlook.com", 993,
+            using (var client = new ImapClient(Environment.GetEnvironmentVariable("IMAP_HOST") ?? "imap-mail.outlook.com", 993,
          "IMAP_USERNAME", "IMAP_PASSWORD", AuthMethod.Login, true))
             {
                 // Only messages still flagged unseen are returned.

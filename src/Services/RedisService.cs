@@ -7,7 +7,7 @@ namespace QuabeVan.Services
 {
     public class RedisService
     {
-        public static string Server = "192.168.21.110:12000";
+        public static string Server = Environment.GetEnvironmentVariable("REDIS_SERVER") ?? "192.168.21.110:12000";
         /// <summary>
         /// This is built once when the type initialises, so changing Server later does not change
         /// this string.

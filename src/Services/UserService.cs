@@ -3,8 +3,7 @@ using System.Linq;
 using QuabeVan.Domain;
 using System.Data.Entity;
 using System.Data.Entity.Infrastructure;
-using QuabeVan.Data;
-using Prodigysoft.Data.Repository;
+using Torravan.Data.Repository;
 
 namespace QuabeVan.Services
 {
