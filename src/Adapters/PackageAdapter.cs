@@ -11,14 +11,12 @@ namespace QuabeVan.Adapters
     /// </summary>
     public class PackageAdapter : IDataAdapter<DAC.Package, DM.Package>
     {
-        /// <summary>
-        /// ManifestId is not copied here, so it stays null on the business object.
-        /// </summary>
         public DM.Package ConvertToPresentation(DAC.Package dataObj)
         {
             DM.Package package = new DM.Package();
 
             package.PackageId = dataObj.package_id;
+            package.ManifestId = dataObj.manifest_id;
             package.Skybox = dataObj.skybox;
             package.ContainerNo = dataObj.container_no;
             package.ContainerType = dataObj.container_type;

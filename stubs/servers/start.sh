@@ -7,7 +7,7 @@ set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 state=${QUABEVAN_SERVERS:-/tmp/quabevan-servers}
 maildir=${SMTP_MAILDIR:-/tmp/quabevan-smtp}
-mkdir -p "$state" "$maildir"
+mkdir -p "$state" "$maildir"/{tmp,new,cur}
 
 listening() { ss -ltn "sport = :$1" | grep -q LISTEN; }
 wait_for() { for _ in $(seq 50); do listening "$1" && return 0; sleep 0.2; done; echo "port $1 did not open" >&2; return 1; }
