@@ -887,12 +887,10 @@ namespace QuabeVan.Services
         /// </summary>
         private static void ProcessSheet(ExcelWorksheet sheet, string type)
         {
-            // Row 1 holds the headers, so reading starts at row 2. Dimension is read on every
-            // pass, so a sheet with no cells at all would fail here.
+            // Row 1 holds the headers, so reading starts at row 2 and runs to the last used row.
+            // Dimension is read on every pass, so a sheet with no cells at all would fail here.
             int row = 2;
-            // The loop ends while row is still below the last used row, so the row equal to
-            // Dimension.End.Row is not read.
-            while (row < sheet.Dimension.End.Row)
+            while (row <= sheet.Dimension.End.Row)
             {
                 Package package = new Package();
                 if (type == "unproc")
@@ -933,9 +931,9 @@ namespace QuabeVan.Services
                     package.Weight = Convert.ToDecimal(sheet.Cells[row, 5].Value);
                     package.Value = Convert.ToDecimal(sheet.Cells[row, 7].Value);
                     package.ValueTtd = Convert.ToDecimal(sheet.Cells[row, 8].Value);
-                    package.Duty = Convert.ToDecimal(sheet.Cells[row, 9].Value);
-                    package.Vat = Convert.ToDecimal(sheet.Cells[row, 10].Value);
-                    package.Opt = Convert.ToDecimal(sheet.Cells[row, 11].Value);
+                    package.Duty = Convert.ToDecimal(sheet.Cells[row, 10].Value);
+                    package.Vat = Convert.ToDecimal(sheet.Cells[row, 11].Value);
+                    package.Opt = Convert.ToDecimal(sheet.Cells[row, 12].Value);
                     package.DutyPercent = Convert.ToDecimal(sheet.Cells[row, 15].Value);
                     // The cache is written one row at a time, so a failure part-way through leaves
                     // the earlier rows already updated.
