@@ -40,8 +40,8 @@ namespace QuabeVan.Tests
 
         public static object Service(string name)
         {
-            dynamic input = new ExpandoObject();
-            input.service = name;
+            IDictionary<string, object> input = new ExpandoObject();
+            input["service"] = name;
             return Invoke(input);
         }
 
