@@ -83,7 +83,13 @@ namespace QuabeVan.Tests
             Assert.Equal("M-" + mid + ".xlsx", attachment.FileName);
             var bytes = new MemoryStream();
             attachment.Content.DecodeTo(bytes);
-            Assert.StartsWith("PK", Encoding.ASCII.GetString(bytes.ToArray(), 0, 2));
+            bytes.Position = 0;
+            using (var workbook = new ExcelPackage(bytes))
+            {
+                var cargo = workbook.Workbook.Worksheets[1];
+                Assert.Equal("cargo", cargo.Name);
+                Assert.Equal("C1", cargo.Cells[2, 17].Value);
+            }
         }
 
         [Fact]

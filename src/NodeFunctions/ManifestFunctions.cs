@@ -233,7 +233,7 @@ namespace QuabeVan.NodeFunctions
                             {
                                 
                                 Attachment attachment = new Attachment(file, mfilename);
-                                attachment.TransferEncoding = System.Net.Mime.TransferEncoding.QuotedPrintable;
+                                attachment.TransferEncoding = System.Net.Mime.TransferEncoding.Base64;
                                 message.Attachments.Add(attachment);
                                 message.IsBodyHtml = true;
                                 smtp.Send(message);
