@@ -97,6 +97,8 @@ namespace QuabeVan.Tests
         {
             int mid = ManifestFunctionsTests.Create(1);
             string run = Guid.NewGuid().ToString("N");
+            var redis = RedisService.Connection.GetDatabase();
+            redis.HashSet("packages:C1" + run, new[] { new StackExchange.Redis.HashEntry("freight", "10"), new StackExchange.Redis.HashEntry("insurance", "5") });
             Export(mid, Packages(Package("cargo", "C1" + run), Package("cargo", "C2" + run), Package("mail", "M1" + run), Package("unproc", "U1" + run)));
             string path = Path.Combine(_dir, "M-" + mid + ".xlsx");
             using (var workbook = new ExcelPackage(new FileInfo(path)))
@@ -121,22 +123,23 @@ namespace QuabeVan.Tests
 
             Assert.False(Node.Call("manifest", "verifyManifest", new { mid, file = path }).ContainsKey("error"));
 
-            var redis = RedisService.Connection.GetDatabase();
             Func<string, string> cached = key => string.Join(" ", new[] { "value", "duty", "vat", "ttvalue", "dutyPercent" }
                 .Select(f => (string)redis.HashGet("packages:" + key + run, f)));
             Assert.Equal("150 40 25 200 0.2", cached("C2"));
             Assert.Equal("150 40 25 200 0.2", cached("M1"));
             Assert.Equal("250 30 12 300 0.1", cached("U1"));
-            Assert.Equal("100 43 3 215 0.2", cached("C1"));
+            Assert.Equal("100 43 3 200 0.2", cached("C1"));
         }
 
         [Fact]
-        public void VerifyManifestOfAWorkbookWithOnlyTheCargoSheetAnswersTheError()
+        public void VerifyManifestOfAWorkbookWithOnlyTheCargoSheetUpdatesTheCargo()
         {
             int mid = ManifestFunctionsTests.Create(2);
-            Export(mid, Packages(Package("cargo", "C1")));
+            string trackingNo = "C1" + Guid.NewGuid().ToString("N");
+            Export(mid, Packages(Package("cargo", trackingNo)));
             var answer = Node.Call("manifest", "verifyManifest", new { mid, file = Path.Combine(_dir, "S-" + mid + ".xlsx") });
-            Assert.True(answer.ContainsKey("error"));
+            Assert.False(answer.ContainsKey("error"));
+            Assert.Equal("100", (string)RedisService.Connection.GetDatabase().HashGet("packages:" + trackingNo, "value"));
         }
 
         [Fact]

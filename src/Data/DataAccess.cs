@@ -25,9 +25,8 @@ namespace QuabeVan.Data
                 // Builds a context over the TEX database with the TropcialDb model metadata.
                 EntityConnection conn = GetOldConnection();
                 System.Data.Entity.Core.Objects.ObjectContext octxt = new System.Data.Entity.Core.Objects.ObjectContext(conn);
-                // The bool passed here is ignored by the constructor, which always passes false to
-                // the base, so the context does not own the ObjectContext.
-                tpcoreEntities ctx = new tpcoreEntities(octxt, false);
+                // The context owns the ObjectContext, so disposing it releases the connection too.
+                tpcoreEntities ctx = new tpcoreEntities(octxt, true);
                 return ctx;
             }
         }
@@ -42,7 +41,7 @@ namespace QuabeVan.Data
                 System.Data.Entity.Core.Objects.ObjectContext octxt = new System.Data.Entity.Core.Objects.ObjectContext(conn);
                 // An ObjectContext built on a connection leaves lazy loading off whatever the model says.
                 octxt.ContextOptions.LazyLoadingEnabled = true;
-                tpcoreEntities ctx = new tpcoreEntities(octxt, false);
+                tpcoreEntities ctx = new tpcoreEntities(octxt, true);
                 return ctx;
             }
         }

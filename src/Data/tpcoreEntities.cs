@@ -10,10 +10,10 @@ namespace QuabeVan.Data
     public class tpcoreEntities : DbContext
     {
         /// <summary>
-        /// The owns argument is not forwarded; false is always passed to the base.
+        /// With owns set, disposing this context disposes the ObjectContext too.
         /// </summary>
         public tpcoreEntities(ObjectContext objectContext, bool owns)
-            : base(objectContext, false)
+            : base(objectContext, owns)
         {
         }
         /// <summary>

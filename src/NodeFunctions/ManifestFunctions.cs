@@ -230,6 +230,7 @@ namespace QuabeVan.NodeFunctions
                                 Subject = string.Format("Manifest {0}", mid),
                                 Body = "Please see attached manifest excel file for package details.",
                             })
+                            using (smtp)
                             {
                                 
                                 Attachment attachment = new Attachment(file, mfilename);

@@ -142,9 +142,9 @@ namespace QuabeVan.Services
             }
             catch (Exception ex)
             {
-                // Errors are only written to the console and are not rethrown, so the caller
-                // cannot tell a failed import from a skipped one.
+                // Errors are written to the console and rethrown, so the caller answers the error.
                 Console.WriteLine(ex.Message);
+                throw;
             }
         }
 

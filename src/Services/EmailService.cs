@@ -11,7 +11,7 @@ namespace QuabeVan.Services
         #region Methods
         /// <summary>
         /// Sends one HTML message to a single recipient over SMTP on port 587, with a new client
-        /// per call.
+        /// per call that is disposed after the send.
         /// </summary>
         public static void SendMail(string toAddress, string toName, string subject, string body)
         {
@@ -24,8 +24,9 @@ namespace QuabeVan.Services
             msg.Subject = subject;
             msg.Body = body;
 
-            // Disposing the message after Send releases its resources.
+            // Disposing the message and the client after Send releases their resources.
             using (MailMessage mail = msg)
+            using (smtp)
             {
                 mail.IsBodyHtml = true;
                 smtp.Send(mail);

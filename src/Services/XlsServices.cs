@@ -382,7 +382,7 @@ namespace QuabeVan.Services
                         sheet2.Cells[row, 12].Value = Convert.ToDecimal(pkg.dutyPercent);
                         sheet2.Cells[row, 13].Value = Convert.ToDecimal(.125);
                         sheet2.Cells[row, 14].Value = pkg.trackingNo;
-                        using (ExcelRange rng = sheet2.Cells[row, 1, row, 16])
+                        using (ExcelRange rng = sheet2.Cells[row, 1, row, 13])
                         {
                             var border = rng.Style.Border;
                             border.Bottom.Style = ExcelBorderStyle.DashDotDot;
@@ -392,7 +392,7 @@ namespace QuabeVan.Services
 
                         }
 
-                        using (ExcelRange rng = sheet2.Cells[row, 13, row, 13])
+                        using (ExcelRange rng = sheet2.Cells[row, 10, row, 10])
                         {
                             var border = rng.Style.Border;
                             border.Bottom.Style = ExcelBorderStyle.None;
@@ -402,14 +402,14 @@ namespace QuabeVan.Services
 
                         }
 
-                        using (ExcelRange rng = sheet2.Cells[row, 7, row, 12])
+                        using (ExcelRange rng = sheet2.Cells[row, 4, row, 9])
                         {
                             rng.Style.Fill.PatternType = ExcelFillStyle.Solid;
                             rng.Style.Fill.BackgroundColor.SetColor(Color.Bisque);
 
                         }
 
-                        using (ExcelRange rng = sheet2.Cells[row, 14, row, 16])
+                        using (ExcelRange rng = sheet2.Cells[row, 11, row, 13])
                         {
                             rng.Style.Fill.PatternType = ExcelFillStyle.Solid;
                             rng.Style.Fill.BackgroundColor.SetColor(Color.LightBlue);
@@ -768,7 +768,7 @@ namespace QuabeVan.Services
                         sheet2.Cells[row, 12].Value = Convert.ToDecimal(pkg.dutyPercent);
                         sheet2.Cells[row, 13].Value = Convert.ToDecimal(.125);
                         sheet2.Cells[row, 14].Value = pkg.trackingNo;
-                        using (ExcelRange rng = sheet2.Cells[row, 1, row, 16])
+                        using (ExcelRange rng = sheet2.Cells[row, 1, row, 13])
                         {
                             var border = rng.Style.Border;
                             border.Bottom.Style = ExcelBorderStyle.DashDotDot;
@@ -778,7 +778,7 @@ namespace QuabeVan.Services
 
                         }
 
-                        using (ExcelRange rng = sheet2.Cells[row, 13, row, 13])
+                        using (ExcelRange rng = sheet2.Cells[row, 10, row, 10])
                         {
                             var border = rng.Style.Border;
                             border.Bottom.Style = ExcelBorderStyle.None;
@@ -788,14 +788,14 @@ namespace QuabeVan.Services
 
                         }
 
-                        using (ExcelRange rng = sheet2.Cells[row, 7, row, 12])
+                        using (ExcelRange rng = sheet2.Cells[row, 4, row, 9])
                         {
                             rng.Style.Fill.PatternType = ExcelFillStyle.Solid;
                             rng.Style.Fill.BackgroundColor.SetColor(Color.Bisque);
 
                         }
 
-                        using (ExcelRange rng = sheet2.Cells[row, 14, row, 16])
+                        using (ExcelRange rng = sheet2.Cells[row, 11, row, 13])
                         {
                             rng.Style.Fill.PatternType = ExcelFillStyle.Solid;
                             rng.Style.Fill.BackgroundColor.SetColor(Color.LightBlue);
@@ -843,8 +843,10 @@ namespace QuabeVan.Services
             redisCon.HashSet("packages:" + package.TrackingNo, "duty", package.Duty.ToString());
             redisCon.HashSet("packages:" + package.TrackingNo, "vat", package.Vat.ToString());
             // The sheet's CIF(TT) column, which the export builds from freight + ttvalue +
-            // insurance, is stored back under "ttvalue" only.
-            redisCon.HashSet("packages:" + package.TrackingNo, "ttvalue", package.ValueTtd.ToString());
+            // insurance, is stored back under "ttvalue" less the cached freight and insurance.
+            decimal? ttvalue = package.ValueTtd - Convert.ToDecimal((string)redisCon.HashGet("packages:" + package.TrackingNo, "freight"))
+                - Convert.ToDecimal((string)redisCon.HashGet("packages:" + package.TrackingNo, "insurance"));
+            redisCon.HashSet("packages:" + package.TrackingNo, "ttvalue", ttvalue.ToString());
             // A rate exported as 0.2 comes back from the sheet as the decimal 0.2 and is stored as
             // "0.2", not as "20".
             redisCon.HashSet("packages:" + package.TrackingNo, "dutyPercent", package.DutyPercent.ToString());
@@ -867,15 +869,17 @@ namespace QuabeVan.Services
                     Console.WriteLine(s.Name);
                 }
                 // These positions follow the order the export adds its sheets in. A manifest
-                // exported with a type other than 1 has only the cargo sheet, so these lookups
-                // need a workbook that has all three sheets.
-                ExcelWorksheet mailSheet = sheets[2];
+                // exported with a type other than 1 has only the cargo sheet, so the mail and
+                // unprocessed sheets are looked up and processed only where the workbook has them.
+                ExcelWorksheet mailSheet = sheets.Count > 1 ? sheets[2] : null;
                 ExcelWorksheet cargoSheet = sheets[1];
-                ExcelWorksheet unProcSheet = sheets[3];
+                ExcelWorksheet unProcSheet = sheets.Count > 2 ? sheets[3] : null;
                 // Each sheet is processed on its own. A package that appears on more than one
                 // sheet ends up with the values from the last sheet processed, which is cargo.
-                ProcessSheet(unProcSheet, "unproc");
-                ProcessSheet(mailSheet, "mail");
+                if (unProcSheet != null)
+                    ProcessSheet(unProcSheet, "unproc");
+                if (mailSheet != null)
+                    ProcessSheet(mailSheet, "mail");
                 ProcessSheet(cargoSheet, "cargo");
             }
         }
