@@ -834,8 +834,7 @@ namespace QuabeVan.Services
             RedisService redisService = new RedisService();
             var redis = RedisService.Connection;
             var redisCon = redis.GetDatabase();
-            // This result is not used by anything below. The writes that follow do not depend on
-            // it.
+            // The cached freight and insurance are taken from this hash for "ttvalue" below.
             var incomepackage = redisCon.HashGetAll("packages:" + package.TrackingNo);
             // Values are stored as strings formed with the current culture's ToString, so the
             // decimal separator in the cache follows the culture of the process.
@@ -844,8 +843,8 @@ namespace QuabeVan.Services
             redisCon.HashSet("packages:" + package.TrackingNo, "vat", package.Vat.ToString());
             // The sheet's CIF(TT) column, which the export builds from freight + ttvalue +
             // insurance, is stored back under "ttvalue" less the cached freight and insurance.
-            decimal? ttvalue = package.ValueTtd - Convert.ToDecimal((string)redisCon.HashGet("packages:" + package.TrackingNo, "freight"))
-                - Convert.ToDecimal((string)redisCon.HashGet("packages:" + package.TrackingNo, "insurance"));
+            decimal? ttvalue = package.ValueTtd - Convert.ToDecimal((string)incomepackage.FirstOrDefault(e => e.Name == "freight").Value)
+                - Convert.ToDecimal((string)incomepackage.FirstOrDefault(e => e.Name == "insurance").Value);
             redisCon.HashSet("packages:" + package.TrackingNo, "ttvalue", ttvalue.ToString());
             // A rate exported as 0.2 comes back from the sheet as the decimal 0.2 and is stored as
             // "0.2", not as "20".
