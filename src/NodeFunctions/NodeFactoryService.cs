@@ -14,7 +14,7 @@ namespace QuabeVan.NodeFunctions
 
             serviceList.Add("users", new UserFunctions());
             serviceList.Add("manifest", new ManifestFunctions());
-            serviceList.Add("customer", new CutomerFunctions());
+            serviceList.Add("customer", new CustomerFunctions());
 
             Console.WriteLine("created Node Services");
 

@@ -7,7 +7,7 @@ using QuabeVan.Services;
 
 namespace QuabeVan.NodeFunctions
 {
-    public class CutomerFunctions : INodeFunctionSet
+    public class CustomerFunctions : INodeFunctionSet
     {
         public object Functions()
         {
