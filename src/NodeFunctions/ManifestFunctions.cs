@@ -93,9 +93,9 @@ namespace QuabeVan.NodeFunctions
                         try
                         {
 
-                           int mytype = (int)requestDictionary["mtype"];
+                           int manifestType = (int)requestDictionary["mtype"];
 
-                           var listing = manifestService.GetManifestByType(mytype);
+                           var listing = manifestService.GetManifestByType(manifestType);
 
                            responseDictionary.Add("listing", listing);
                            return responseDictionary;
@@ -314,12 +314,12 @@ namespace QuabeVan.NodeFunctions
 
 
                             var packages = new PackageService().GetManifestPackages(mid);
-                            var peicesCount = packages.Sum(p => p.Pieces);
+                            var piecesCount = packages.Sum(p => p.Pieces);
                             var totalWeight = packages.Sum(p => p.Weight);
                             var totalValue = packages.Sum(p => p.Value);
 
 
-                            Console.WriteLine(string.Format("{0} - {1} - {2} -{3}", manifest.ManifestId, peicesCount, totalValue, totalWeight));
+                            Console.WriteLine(string.Format("{0} - {1} - {2} -{3}", manifest.ManifestId, piecesCount, totalValue, totalWeight));
                             var savedPath = Path.GetDirectoryName(template)+ @"\"+filename+".pdf";
 
                             Console.WriteLine(string.Format("{0}", savedPath));

@@ -25,17 +25,17 @@ namespace QuabeVan.Services
         ManifestAdapter _adapter = new ManifestAdapter();
 
 
-        public int CreateManifest(string username, int manfestType)
+        public int CreateManifest(string username, int manifestType)
         {
             int result;
             using (var db = new Torravan.Data.Repository.Repository<QuabeVan.Data.Manifest>(Data.DataAccess.NodeJsContext))
             {
 
                 //check for open manifest type first
-                int openManifest = db.GetEntities().Count(m => m.stage_id == 1 && m.m_type_id == manfestType);
+                int openManifest = db.GetEntities().Count(m => m.stage_id == 1 && m.m_type_id == manifestType);
                 // Stages 2 to 5 count as incomplete. This count is only logged and never blocks
                 // creation.
-                int incompleteManifest = db.GetEntities().Count(m => m.stage_id < 6 && m.stage_id > 1 && m.m_type_id == manfestType);
+                int incompleteManifest = db.GetEntities().Count(m => m.stage_id < 6 && m.stage_id > 1 && m.m_type_id == manifestType);
                 Console.WriteLine(string.Format("open Manifest {0} and incomplete manfest is {1}", openManifest, incompleteManifest));
                 // Only one manifest per type may sit at stage 1. A second request for that type
                 // gets -1 and nothing is inserted.
@@ -47,7 +47,7 @@ namespace QuabeVan.Services
                 {
                     Domain.Manifest obj = new Domain.Manifest();
                     obj.CreatedBy = username;
-                    obj.ManifestTypeId = manfestType;
+                    obj.ManifestTypeId = manifestType;
                     obj.DateCreated = DateTime.Now;
                     // InsertReturnId opens its own repository, so the insert runs outside the one
                     // used for the checks above.

@@ -41,9 +41,9 @@ namespace QuabeVan.Services
 
         public void Delete(User obj)
         {
-            using (Repository<Data.User> _leadRepo = new Repository<Data.User>(Data.DataAccess.NodeJsContext))
+            using (Repository<Data.User> _userRepo = new Repository<Data.User>(Data.DataAccess.NodeJsContext))
             {
-                _leadRepo.Delete(obj.Username);
+                _userRepo.Delete(obj.Username);
             }
         }
 

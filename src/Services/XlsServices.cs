@@ -28,24 +28,24 @@ namespace QuabeVan.Services
             }
             // The prefix names the file and heads the manifest column: type 1 gives "M", 2 gives
             // "S", 3 gives "H". Any other type falls back to "M".
-            string temp = "M";
+            string prefix = "M";
             if (manifest.ManifestTypeId == 1)
             {
-                temp = "M";
+                prefix = "M";
             }
             else if (manifest.ManifestTypeId == 2)
             {
-                temp = "S";
+                prefix = "S";
             }
             else if(manifest.ManifestTypeId == 3)
             {
-                temp = "H";
+                prefix = "H";
 
             }
             Console.WriteLine("path " + path);
             // With path "C:\out", type 2 and id 57 this gives "C:\out\S-57.xlsx". A backslash is
             // used as the separator, so path should not end with one.
-            String mpath = string.Format("{0}\\{1}-{2}.xlsx",path,temp, manifest.ManifestId);
+            String mpath = string.Format("{0}\\{1}-{2}.xlsx",path,prefix, manifest.ManifestId);
             Console.WriteLine(mpath);
             FileInfo newFile = new FileInfo(mpath);
             // Any earlier export of the same manifest is removed first, so the package starts from
@@ -78,7 +78,7 @@ namespace QuabeVan.Services
                 sheet.Cells[1, 10].Value = "Duty";
                 sheet.Cells[1, 11].Value = "VAT";
                 sheet.Cells[1, 12].Value = "OPT";
-                sheet.Cells[1, 13].Value = string.Format("{0}-{1}", temp, manifest.ManifestId);
+                sheet.Cells[1, 13].Value = string.Format("{0}-{1}", prefix, manifest.ManifestId);
                 sheet.Cells[1, 14].Value = "Class";
                 sheet.Cells[1, 15].Value = "DUTY";
                 sheet.Cells[1, 16].Value = "VAT";
@@ -455,22 +455,22 @@ namespace QuabeVan.Services
                 ofilename = "";
                 return null;
             }
-            string temp = "M";
+            string prefix = "M";
             if (manifest.ManifestTypeId == 1)
             {
-                temp = "M";
+                prefix = "M";
             }
             else if (manifest.ManifestTypeId == 2)
             {
-                temp = "S";
+                prefix = "S";
             }
             else if (manifest.ManifestTypeId == 3)
             {
-                temp = "H";
+                prefix = "H";
 
             }
             Console.WriteLine("path " + path);
-            String mpath = string.Format("{0}\\{1}-{2}.xlsx", path, temp, manifest.ManifestId);
+            String mpath = string.Format("{0}\\{1}-{2}.xlsx", path, prefix, manifest.ManifestId);
             // Only the file name, such as "S-57.xlsx", is passed back to the caller, without the
             // folder.
             ofilename =  Path.GetFileName(mpath);
@@ -504,7 +504,7 @@ namespace QuabeVan.Services
                 sheet.Cells[1, 10].Value = "Duty";
                 sheet.Cells[1, 11].Value = "VAT";
                 sheet.Cells[1, 12].Value = "OPT";
-                sheet.Cells[1, 13].Value = string.Format("{0}-{1}", temp, manifest.ManifestId);
+                sheet.Cells[1, 13].Value = string.Format("{0}-{1}", prefix, manifest.ManifestId);
                 sheet.Cells[1, 14].Value = "Class";
                 sheet.Cells[1, 15].Value = "DUTY";
                 sheet.Cells[1, 16].Value = "VAT";
