@@ -69,7 +69,7 @@ namespace QuabeVan.Adapters
             dataObj.title = presentationObject.Title;
             dataObj.date_created = DateTime.Now;
             dataObj.created_by = presentationObject.CreatedBy;
-            dataObj.stage_id = 1;
+            dataObj.stage_id = (int)DM.ManifestStage.Stage.Open;
             dataObj.m_type_id = presentationObject.ManifestTypeId;
             dataObj.awb = presentationObject.Awb;
             // Totals start as zero, not null, so later sums do not begin from a missing value.

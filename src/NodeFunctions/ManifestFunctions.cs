@@ -38,11 +38,11 @@ namespace QuabeVan.NodeFunctions
                             if (manifestId < 0 )
                             {
                                 string message = "";
-                                if(manifestId== -1)
+                                if(manifestId== (int)ManifestService.CreateErrorMessages.PreviousManifestOpen)
                                 {
                                     message = "There is a previous manifest open.";
                                 }
-                                else if(manifestId == -2)
+                                else if(manifestId == (int)ManifestService.CreateErrorMessages.IncompleteManifest)
                                 {
                                     message = "There are incomplete manifest. Please complete them. ";
                                 }
@@ -116,9 +116,9 @@ namespace QuabeVan.NodeFunctions
                              string username = (string)  requestDictionary["username"];
                              int mid = (int)             requestDictionary["mid"];
                              var m = manifestService.GetManifestById(mid);
-                             if(m.StageId < 2)
+                             if(m.StageId < (int)ManifestStage.Stage.Closed)
                              {
-                                m.StageId = 2;
+                                m.StageId = (int)ManifestStage.Stage.Closed;
                                 m.PreparedBy = username;
                                 manifestService.Update(m);
                                 responseDictionary.Add("message", "Manifest Succesfully Closed");

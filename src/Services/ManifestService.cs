@@ -32,10 +32,10 @@ namespace QuabeVan.Services
             {
 
                 //check for open manifest type first
-                int openManifest = db.GetEntities().Count(m => m.stage_id == 1 && m.m_type_id == manifestType);
+                int openManifest = db.GetEntities().Count(m => m.stage_id == (int)ManifestStage.Stage.Open && m.m_type_id == manifestType);
                 // Stages 2 to 5 count as incomplete. This count is only logged and never blocks
                 // creation.
-                int incompleteManifest = db.GetEntities().Count(m => m.stage_id < 6 && m.stage_id > 1 && m.m_type_id == manifestType);
+                int incompleteManifest = db.GetEntities().Count(m => m.stage_id < (int)ManifestStage.Stage.Delivered && m.stage_id > (int)ManifestStage.Stage.Open && m.m_type_id == manifestType);
                 Console.WriteLine(string.Format("open Manifest {0} and incomplete manfest is {1}", openManifest, incompleteManifest));
                 // Only one manifest per type may sit at stage 1. A second request for that type
                 // gets -1 and nothing is inserted.
