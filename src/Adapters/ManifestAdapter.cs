@@ -25,7 +25,7 @@ namespace QuabeVan.Adapters
             // null.
             if (dataObj.ManifestStage != null)
             {
-                System.Console.WriteLine(string.Format("{0}", dataObj.ManifestStage.stage_name));
+                System.Console.WriteLine(dataObj.ManifestStage.stage_name);
                 domainObj.StageName = dataObj.ManifestStage.stage_name;
             }
             else

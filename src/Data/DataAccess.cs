@@ -24,7 +24,7 @@ namespace QuabeVan.Data
             {
                 // Builds a context over the TEX database with the TropcialDb model metadata.
                 EntityConnection conn = GetOldConnection();
-                System.Data.Entity.Core.Objects.ObjectContext octxt = new System.Data.Entity.Core.Objects.ObjectContext(conn);
+                ObjectContext octxt = new ObjectContext(conn);
                 // The context owns the ObjectContext, so disposing it releases the connection too.
                 tpcoreEntities ctx = new tpcoreEntities(octxt, true);
                 return ctx;
@@ -38,7 +38,7 @@ namespace QuabeVan.Data
                 // Builds a context over the tpcore database with the TropcialCoreDb metadata
                 // instead of the config file entry.
                 EntityConnection conn = GetConnection();
-                System.Data.Entity.Core.Objects.ObjectContext octxt = new System.Data.Entity.Core.Objects.ObjectContext(conn);
+                ObjectContext octxt = new ObjectContext(conn);
                 // An ObjectContext built on a connection leaves lazy loading off whatever the model says.
                 octxt.ContextOptions.LazyLoadingEnabled = true;
                 tpcoreEntities ctx = new tpcoreEntities(octxt, true);

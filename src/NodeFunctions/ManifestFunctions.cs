@@ -219,7 +219,7 @@ namespace QuabeVan.NodeFunctions
                             Console.WriteLine(string.Format("about to email the file {0}",file));
                             MailAddress fromAddress = new MailAddress("manifests@cargo.example", "Cargo Manifest Service");
                             MailAddress mailTo = new MailAddress(email, name);
-                            SmtpClient smtp = new SmtpClient(Environment.GetEnvironmentVariable("SMTP_HOST") ?? "smtp.sendgrid.net", Convert.ToInt32(587));
+                            SmtpClient smtp = new SmtpClient(Environment.GetEnvironmentVariable("SMTP_HOST") ?? "smtp.sendgrid.net", 587);
                             NetworkCredential credentials
                                 = new NetworkCredential("SMTP_USERNAME", "SMTP_PASSWORD");
 

@@ -17,7 +17,7 @@ namespace QuabeVan.Services
         {
             MailAddress from = new MailAddress("donotreply@parcels.example", "Parcel Notifications");
             MailAddress to = new MailAddress(toAddress, toName);
-            SmtpClient smtp = new SmtpClient(Environment.GetEnvironmentVariable("SMTP_HOST") ?? "smtp.sendgrid.net", Convert.ToInt32(587));
+            SmtpClient smtp = new SmtpClient(Environment.GetEnvironmentVariable("SMTP_HOST") ?? "smtp.sendgrid.net", 587);
             var credentials = new NetworkCredential("SMTP_USERNAME", "SMTP_PASSWORD");
             smtp.Credentials = credentials;
             MailMessage msg = new MailMessage(from, to);

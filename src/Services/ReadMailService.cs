@@ -31,10 +31,9 @@ namespace QuabeVan.Services
                     // The body is treated as HTML.
                     m.IsBodyHtml = true;
 
-                        string textBody = m.Body;
                     Console.WriteLine(m.Subject);
 
-                    Console.WriteLine(string.Format("{0}",m.Subject));
+                    Console.WriteLine(m.Subject);
                     try
                     {
                     }

@@ -831,7 +831,6 @@ namespace QuabeVan.Services
         /// </summary>
         private static void UpdatePackage(Package package)
         {
-            RedisService redisService = new RedisService();
             var redis = RedisService.Connection;
             var redisCon = redis.GetDatabase();
             // The cached freight and insurance are taken from this hash for "ttvalue" below.
